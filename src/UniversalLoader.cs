@@ -8,9 +8,6 @@ namespace GaltaVik
     using System.Reflection;
     using System.Runtime.InteropServices;
     using Autodesk.AutoCAD.ApplicationServices;
-    using Autodesk.AutoCAD.DatabaseServices;
-    using Autodesk.AutoCAD.EditorInput;
-    using Autodesk.AutoCAD.GraphicsInterface;
     using Autodesk.AutoCAD.Ribbon;
     using Autodesk.AutoCAD.Runtime;
     using Autodesk.Windows;

@@ -1,0 +1,46 @@
+namespace GaltaVik.Example
+{
+    using System;
+    using System.Linq;
+    using Autodesk.AutoCAD.ApplicationServices;
+    using Autodesk.AutoCAD.Ribbon;
+    using Autodesk.AutoCAD.Runtime;
+    using Autodesk.Windows;
+
+    /// <summary>
+    /// Does the host's part with the stand-in in stubs/: loads the plug-in, opens a drawing and clicks its button.
+    /// </summary>
+    public static class Program
+    {
+        [STAThread]
+        public static void Main(string[] args)
+        {
+            // The host's language (an LCID, 1049 for Russian) and version.
+            SystemObjects.DynamicLinker.ProductLcid = args.Length > 0 ? int.Parse(args[0]) : 1033;
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.Version = new Version(24, 0);
+
+            // The host's ribbon, with its Add-ins tab.
+            RibbonServices.CreateRibbonPaletteSet();
+            RibbonTab addIns = new() { Title = "Add-ins", Name = "Add-ins" };
+            addIns.GetAlias().Add("ID_ADDINSTAB");
+            RibbonServices.RibbonPaletteSet.RibbonControl.Tabs.Add(addIns);
+
+            // NETLOAD.
+            IExtensionApplication plugIn = new UniversalLoader();
+            plugIn.Initialize();
+
+            Application.DocumentManager.Add("acad.dwt");
+
+            RibbonTab tab = RibbonServices.RibbonPaletteSet.RibbonControl.Tabs
+                .First(t => t.Panels.Any(p => p.Source.Id == "ID_VALLEVEX_ATST"));
+            RibbonButton button = tab.Panels.First(p => p.Source.Id == "ID_VALLEVEX_ATST").Source.Items[0];
+            RibbonToolTip toolTip = (RibbonToolTip)button.ToolTip;
+            Console.WriteLine($"Tab: {tab.Title}");
+            Console.WriteLine($"Button: {button.Text}");
+            Console.WriteLine($"Tooltip: {toolTip.Command} - {toolTip.Content}");
+            button.CommandHandler.Execute(button);
+
+            plugIn.Terminate();
+        }
+    }
+}

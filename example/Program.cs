@@ -31,9 +31,10 @@ namespace GaltaVik.Example
 
             Application.DocumentManager.Add("acad.dwt");
 
-            RibbonTab tab = RibbonServices.RibbonPaletteSet.RibbonControl.Tabs
-                .First(t => t.Panels.Any(p => p.Source.Id == "ID_VALLEVEX_ATST"));
-            RibbonButton button = tab.Panels.First(p => p.Source.Id == "ID_VALLEVEX_ATST").Source.Items[0];
+            RibbonControl ribbon = RibbonServices.RibbonPaletteSet.RibbonControl;
+            RibbonPanel panel = ribbon.FindPanel("ID_VALLEVEX_ATST", false);
+            RibbonTab tab = ribbon.Tabs.First(t => t.Panels.Contains(panel));
+            RibbonButton button = panel.Source.Items[0];
             RibbonToolTip toolTip = (RibbonToolTip)button.ToolTip;
             Console.WriteLine($"Tab: {tab.Title}");
             Console.WriteLine($"Button: {button.Text}");

@@ -21,9 +21,10 @@ namespace GaltaVik.Example
 
             // The host's ribbon, with its Add-ins tab.
             RibbonServices.CreateRibbonPaletteSet();
+            RibbonControl ribbon = RibbonServices.RibbonPaletteSet.RibbonControl;
             RibbonTab addIns = new() { Title = "Add-ins", Name = "Add-ins" };
             addIns.GetAlias().Add("ID_ADDINSTAB");
-            RibbonServices.RibbonPaletteSet.RibbonControl.Tabs.Add(addIns);
+            ribbon.Tabs.Add(addIns);
 
             // NETLOAD.
             IExtensionApplication plugIn = new UniversalLoader();
@@ -31,7 +32,6 @@ namespace GaltaVik.Example
 
             Application.DocumentManager.Add("acad.dwt");
 
-            RibbonControl ribbon = RibbonServices.RibbonPaletteSet.RibbonControl;
             RibbonPanel panel = ribbon.FindPanel("ID_VALLEVEX_ATST", false);
             RibbonTab tab = ribbon.Tabs.First(t => t.Panels.Contains(panel));
             RibbonButton button = panel.Source.Items[0];

@@ -234,7 +234,7 @@ namespace GaltaVik
                 IsPalleteCreated = true;
                 InitializeRibbon();
             }
-            catch (Exception)
+            catch (System.Exception)
             {
                 RibbonServices.RibbonPaletteSetCreated += onPalletCreated;
                 IsPalleteCreated = false;

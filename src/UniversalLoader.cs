@@ -435,12 +435,11 @@ namespace GaltaVik
             {
                 Document doc = Application.DocumentManager.MdiActiveDocument;
                 // Only this plug-in's button runs the command; other parameters are ignored.
-                if ((parameter is RibbonButton) && ((parameter as RibbonButton).Id == Btn1Id))
+                if (parameter is RibbonButton button && button.Id == Btn1Id)
                 {
                     // The leading underscore keeps the English command name in a localized host.
                     // The trailing space acts as Enter to start the command.
-                    Application.DocumentManager.MdiActiveDocument.
-                        SendStringToExecute("_ATST ", true, false, true);
+                    doc.SendStringToExecute("_ATST ", true, false, true);
                 }
             }
         } //End of Handler class

@@ -172,8 +172,8 @@ namespace GaltaVik
                 // message is shown.
                 m_StringMap.Add(10, "Файл: \"%s1\" не найден.");
 
-                m_StringMap.Add(15, $"{m_AppBaseName}" +
-                    $" - Быстрое и удобное приложение для " +
+                m_StringMap.Add(15, m_AppBaseName +
+                    " - Быстрое и удобное приложение для " +
                     "расчета и маркировки замкнутых площадей на чертежах любой степни сложности.");
             }
             else // m_English by Default
@@ -182,9 +182,9 @@ namespace GaltaVik
                 m_StringMap.Add(5, $"{m_AppBaseName} Message");
                 m_StringMap.Add(10, "File: \"%s1\" is not found.");
                 
-                m_StringMap.Add(15, $"{m_AppBaseName}" +
-                    $" - A fast and convenient application" +
-                    $" to calculate and mark enclosed areas of complex drawings.");
+                m_StringMap.Add(15, m_AppBaseName +
+                    " - A fast and convenient application" +
+                    " to calculate and mark enclosed areas of complex drawings.");
             }//End_of_if
 
             // Set help file name.
@@ -393,7 +393,7 @@ namespace GaltaVik
             RibbonButton rb1 = new()
             {
                 Id = Btn1Id,
-                Text = $"{TabName}",
+                Text = TabName,
                 ShowText = true, //TextPosition
                 ShowImage = true, //TextPosition
                 Image = Images.getBitmap(Properties.Resources.Atst16X16),
@@ -403,7 +403,7 @@ namespace GaltaVik
                 CommandHandler = new RibbonCommandHandler(),
                 ToolTip = new RibbonToolTip()
                 {
-                    Title = $"{TabName}",
+                    Title = TabName,
                     Command = "ATST",
                     Content = GetString(15),
                     HelpSource = HlpFile,

@@ -43,11 +43,11 @@ namespace GaltaVik
         /// <summary>
         /// //kernel32.dll GetProcAddress
         /// </summary>
-        /// <param name="hwnd"></param>
+        /// <param name="hModule"></param>
         /// <param name="procedureName"></param>
         /// <returns></returns>
         [DllImport("kernel32", SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern IntPtr GetProcAddress(IntPtr hwnd, string procedureName);
+        public static extern IntPtr GetProcAddress(IntPtr hModule, string procedureName);
 
         /// <summary>
         /// CHECKS IF OS IS 64 BIT
